@@ -1,0 +1,7 @@
+namespace HtmlTree.Meta
+{
+    public interface IHtmlNodeSearch
+    {
+        IHtmlNodeInfo FindFirstParentNodeWithHeader(IHtmlNodeInfo node, decimal minPartOfMaxSentencesCount);
+    }
+}

@@ -1,0 +1,7 @@
+namespace HtmlTree.Meta
+{
+    public interface IHtmlTreeView<T> where T:IHtmlNode<T>
+    {
+        string ToString();
+    }
+}

@@ -1,0 +1,11 @@
+using HtmlAgilityPack;
+
+namespace HtmlTree.Meta
+{
+    public interface IHtmlTreeFactory
+    {
+        IHtmlNodeInfo Create(IHtmlTreeBuildSettings settings);
+        IHtmlTreeBuildSettings CreateSettings();
+        IHtmlNodeSearch CreateSearchUtils();
+    }
+}

@@ -1,0 +1,7 @@
+namespace HtmlTree.Meta
+{
+    public interface ITreeSearch
+    {
+        int CurrChildIndex { get; set; }
+    }
+}
