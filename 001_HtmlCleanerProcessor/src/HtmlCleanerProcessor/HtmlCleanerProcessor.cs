@@ -50,6 +50,7 @@ namespace HtmlCleaner
             this.MinImageFileSize = 10000; //10 kb
             this.MaxDirectoryNameLength = 40;
 
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             httpUtils = new HttpUtils();
             var kernel = new StandardKernel(new ConfigModule());
             this.HtmlTreeFactory = kernel.Get<IHtmlTreeFactory>();
@@ -172,7 +173,7 @@ namespace HtmlCleaner
                 fullPath = newPath1;
             }
 
-            fullPath += '\\';
+            fullPath += '/';
             Utils.TryCreateDirectory(fullPath);
             return fullPath;
         }
