@@ -51,7 +51,7 @@ namespace HtmlTree.HtmlAgilityPackBased
                 _baseUrl = value.Last() == '/' ? value : (value + '/');
 
                 var uri = new Uri(_baseUrl);
-                BaseUrlHost = uri.Host;
+                BaseUrlHost = uri.GetLeftPart(UriPartial.Authority);
             }
         }
 
