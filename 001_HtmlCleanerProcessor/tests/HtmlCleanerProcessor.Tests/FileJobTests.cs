@@ -22,12 +22,9 @@ namespace HtmlCleaner.Tests
             "<div><p>Подвал сайта со сведениями о редакции. Все права защищены и охраняются законом.</p></div>" +
             "</body></html>";
 
-        /// <summary>
-        /// Пишет страницу в windows-1251 (А..я идут подряд с 0xC0), не регистрируя кодировки самим тестом
-        /// </summary>
-        internal static void WritePage(string path, string html)
+        static void WritePage(string path, string html)
         {
-            File.WriteAllBytes(path, html.Select(c => c >= 'А' && c <= 'я' ? (byte)(c - 'А' + 0xC0) : (byte)c).ToArray());
+            File.WriteAllBytes(path, Windows1251(html));
         }
 
         static string Index(string folder)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 // results/ пишется в текущую папку, а она одна на процесс
@@ -39,6 +40,14 @@ namespace HtmlCleaner.Tests
                 Console.SetOut(console);
             }
             return output.ToString();
+        }
+
+        /// <summary>
+        /// Текст в windows-1251 (А..я идут подряд с 0xC0), без регистрации кодировок самим тестом
+        /// </summary>
+        protected static byte[] Windows1251(string text)
+        {
+            return text.Select(c => c >= 'А' && c <= 'я' ? (byte)(c - 'А' + 0xC0) : (byte)c).ToArray();
         }
 
         public void Dispose()
