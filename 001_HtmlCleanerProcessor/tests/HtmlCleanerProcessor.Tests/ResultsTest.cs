@@ -14,11 +14,11 @@ namespace HtmlCleaner.Tests
     public abstract class ResultsTest : IDisposable
     {
         readonly string oldDirectory = Directory.GetCurrentDirectory();
-        protected readonly string WorkDirectory = Directory.CreateTempSubdirectory("htmlcleaner").FullName;
+        readonly string workDirectory = Directory.CreateTempSubdirectory("htmlcleaner").FullName;
 
         protected ResultsTest()
         {
-            Directory.SetCurrentDirectory(WorkDirectory);
+            Directory.SetCurrentDirectory(workDirectory);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace HtmlCleaner.Tests
         public void Dispose()
         {
             Directory.SetCurrentDirectory(oldDirectory);
-            Directory.Delete(WorkDirectory, true);
+            Directory.Delete(workDirectory, true);
         }
     }
 }

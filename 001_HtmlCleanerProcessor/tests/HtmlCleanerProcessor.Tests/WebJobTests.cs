@@ -65,7 +65,11 @@ namespace HtmlCleaner.Tests
                 ["/img/b.gif"] = ("image/gif", new byte[15000]),
                 ["/img/small.png"] = ("image/png", new byte[100])
             };
-            using (Serve(url.Replace("/article/", "/"), context => Write(context, files[context.Request.Url.AbsolutePath].Item1, files[context.Request.Url.AbsolutePath].Item2)))
+            using (Serve(url.Replace("/article/", "/"), context =>
+            {
+                var (contentType, body) = files[context.Request.Url.AbsolutePath];
+                Write(context, contentType, body);
+            }))
             {
                 Assert.Equal("", Run(url, loadImages: true));
             }
