@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using HtmlTree.HtmlAgilityPackBased;
 using Xunit;
 
 namespace HtmlCleaner.Tests
@@ -9,12 +10,13 @@ namespace HtmlCleaner.Tests
     {
         const string Article =
             "<p>Сегодня в городе была очень теплая погода для этого времени года. Жители вышли гулять в парки и скверы города. " +
-            "Синоптики обещают, что так будет всю неделю.</p>" +
+            "<a name=\"weather\">Синоптики</a> обещают, что так будет всю неделю.</p>" +
             "<p>Вечером ожидается небольшой дождь на севере области. Ветер будет слабым весь день.</p>";
 
         const string Page =
             "<html><head><title>Погода</title><style>body { color: red; }</style></head><body>" +
             "<nav><a href=\"/\">Главная</a> <a href=\"/news\">Новости</a></nav>" +
+            "<div><p>Реклама: купите новый телефон сегодня. Скидки действуют до конца недели.</p><hr></div>" +
             "<div><h1>Теплая неделя в городе</h1>" + Article +
             "<script>alert('реклама');</script>" +
             "<ul><li><a href=\"/one\">Первая ссылка</a></li><li><a href=\"/two\">Вторая ссылка</a></li></ul>" +
@@ -43,7 +45,7 @@ namespace HtmlCleaner.Tests
             Assert.StartsWith("Теплая неделя в городе", text);
             Assert.Contains("Синоптики обещают, что так будет всю неделю.", text);
             Assert.Contains("Вечером ожидается небольшой дождь на севере области.", text);
-            foreach (var dropped in new[] { "Погода", "color", "Главная", "Новости", "реклама", "ссылка", "Поиск", "Подвал" })
+            foreach (var dropped in new[] { "Погода", "Реклама", "color", "Главная", "Новости", "реклама", "ссылка", "Поиск", "Подвал" })
             {
                 Assert.DoesNotContain(dropped, text);
             }
@@ -77,6 +79,20 @@ namespace HtmlCleaner.Tests
 
             Assert.Equal("Теплая неделя в городе", Index("page_html").Trim());
             Assert.Contains("Подвал сайта", Index("page_html_0"));
+        }
+
+        [Fact]
+        public void SearchFromABlockStaysInsideIt()
+        {
+            var factory = new HtmlTreeFactory();
+            var settings = factory.CreateSettings();
+            settings.SourceNode = new HtmlCleanerProcessor().GenerateSourceNode("<html><body><div>" + Article + "</div><div><h1>Первый</h1></div><div><h2>Второй</h2></div></body></html>");
+            var tree = factory.Create(settings);
+            var utils = factory.CreateSearchUtils();
+            utils.FindFirstParentNodeWithHeader(tree, 0.5m);
+
+            var block = tree.Children.First();
+            Assert.Same(block, utils.FindFirstParentNodeWithHeader(block, 0.5m));
         }
 
         [Fact]

@@ -275,7 +275,7 @@ namespace HtmlTree.HtmlAgilityPackBased
         private void MarkHeaders(IHtmlNodeInfo value)
         {
             var node = value as Node;
-            if (node.HtmlElementName.StartsWith("h") && node.HtmlElementName.Length==2)
+            if (node.HtmlElementName.StartsWith("h") && node.HtmlElementName.Length==2 && char.IsDigit(node.HtmlElementName[1]))
             {                
                 node.NodeType.Block = true; 
                 node.NodeType.Header = true;

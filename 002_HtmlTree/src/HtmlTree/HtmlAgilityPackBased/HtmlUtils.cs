@@ -52,7 +52,7 @@ namespace HtmlTree.Utils
             }
             else
             {
-                if (url[0] == '/')
+                if (url.StartsWith("/"))
                 {
                     return  baseUrlHost + url;
                 }

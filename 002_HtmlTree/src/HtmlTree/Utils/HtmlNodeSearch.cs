@@ -115,7 +115,7 @@ namespace HtmlTree.Utils
                         return;
                     }
 
-                    currNode = currNode.Parent;
+                    currNode = currNode == root ? null : currNode.Parent;
                     addToParent = true;
                 }
                 else
