@@ -29,7 +29,7 @@ namespace HtmlCleaner
             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
             {
                 //Тип изображения
-                string imageExtension = GetImageExtensionFromContentType(response.ContentType);
+                string imageExtension = Path.GetFileName(GetImageExtensionFromContentType(response.ContentType));
                 Stream dataStream = response.GetResponseStream();
 
                 //читаем файл в массив
@@ -74,7 +74,7 @@ namespace HtmlCleaner
 
             string encodingString = response.CharacterSet;
 
-            Encoding encoding = Encoding.GetEncoding(encodingString);
+            Encoding encoding = string.IsNullOrEmpty(encodingString) ? Encoding.UTF8 : Encoding.GetEncoding(encodingString);
 
             MemoryStream responseStream;
             using (var stream1 = response.GetResponseStream())
@@ -102,8 +102,12 @@ namespace HtmlCleaner
                 {
                     //Переопредялем кодировку если нужно
                     charsetIndex += 8;
-                    int index = result.IndexOfAny(new char[] { ' ', '"', ';' }, charsetIndex);
-                    var realEncodingString = result.Substring(charsetIndex, index - charsetIndex);
+                    if (charsetIndex < result.Length && (result[charsetIndex] == '"' || result[charsetIndex] == '\''))
+                    {
+                        charsetIndex++;
+                    }
+                    int index = result.IndexOfAny(new char[] { ' ', '"', ';', '\'', '>' }, charsetIndex);
+                    var realEncodingString = result.Substring(charsetIndex, (index < 0 ? result.Length : index) - charsetIndex);
                     realEncodingString = string.IsNullOrEmpty(realEncodingString) ? encodingString : realEncodingString;
 
                     if (realEncodingString != encodingString)

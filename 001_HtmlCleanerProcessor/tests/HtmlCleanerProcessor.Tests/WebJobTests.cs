@@ -86,6 +86,35 @@ namespace HtmlCleaner.Tests
         }
 
         [Fact]
+        public void PageCharsetComesFromTheResponseOrThePage()
+        {
+            var body = "<body><div><h1>Новости с картинками</h1><p>Первое предложение статьи про город. Второе предложение статьи про город.</p></div></body>";
+            var pages = new Dictionary<string, (string, byte[])>
+            {
+                ["/single"] = ("text/html", Windows1251("<head><meta http-equiv='Content-Type' content='text/html; charset=windows-1251'></head>" + body)),
+                ["/unquoted"] = ("text/html", Windows1251("<head><meta charset=windows-1251></head>" + body)),
+                ["/quoted"] = ("text/html", Windows1251("<head><meta charset=\"windows-1251\"></head>" + body)),
+                ["/last"] = ("text/html", Windows1251(body + "charset=windows-1251")),
+                ["/nocharset"] = ("application/xhtml+xml", Encoding.UTF8.GetBytes(body))
+            };
+            var url = string.Format("http://127.0.0.1:{0}", FreePort());
+            using (Serve(url + "/", context =>
+            {
+                var (contentType, page) = pages[context.Request.Url.AbsolutePath];
+                Write(context, contentType, page);
+            }))
+            {
+                foreach (var path in pages.Keys)
+                {
+                    Assert.Equal("", Run(url + path));
+                }
+            }
+
+            Assert.All(Directory.GetDirectories("results"), folder => Assert.StartsWith("Новости с картинками", File.ReadAllText(Path.Combine(folder, "index.txt"))));
+            Assert.Equal(pages.Count, Directory.GetDirectories("results").Length);
+        }
+
+        [Fact]
         public void ProxyGetsThePageWithItsCredentials()
         {
             var port = FreePort();
