@@ -439,21 +439,21 @@ namespace HtmlTree.HtmlAgilityPackBased
             var root = ConstructTree(Settings.SourceNode);
 
             // Пометки элементов
-            TreeUtils.ProcessTree(root, new HtmlNodeSearch.ProcessNode(MarkImages), null);
-            TreeUtils.ProcessTree(root, new HtmlNodeSearch.ProcessNode(MarkURLs), null);
-            TreeUtils.ProcessTree(root, new HtmlNodeSearch.ProcessNode(CalcTreeAttributesBefore), new HtmlNodeSearch.ProcessNode(CalcTreeAttributesAfter));
-            TreeUtils.ProcessTree(root, new HtmlNodeSearch.ProcessNode(MarkHeaders), null);
+            TreeUtils.ProcessTree(root, MarkImages, null);
+            TreeUtils.ProcessTree(root, MarkURLs, null);
+            TreeUtils.ProcessTree(root, CalcTreeAttributesBefore, CalcTreeAttributesAfter);
+            TreeUtils.ProcessTree(root, MarkHeaders, null);
 
             // Исключение ненужного
-            TreeUtils.ProcessTree(root, null, new HtmlNodeSearch.ProcessNode(FilterContent));
+            TreeUtils.ProcessTree(root, null, FilterContent);
 
-            TreeUtils.ProcessTree(root, null, new HtmlNodeSearch.ProcessNode(LoadUrlToDownloadFromChildren));
-            TreeUtils.ProcessTree(root, null, new HtmlNodeSearch.ProcessNode(MarkResultImages));
+            TreeUtils.ProcessTree(root, null, LoadUrlToDownloadFromChildren);
+            TreeUtils.ProcessTree(root, null, MarkResultImages);
 
             // Получаем Контент
-            TreeUtils.ProcessTree(root, null, new HtmlNodeSearch.ProcessNode(MarkContent));
+            TreeUtils.ProcessTree(root, null, MarkContent);
 
-            TreeUtils.ProcessTree(root, new HtmlNodeSearch.ProcessNode(TrimHtml), null);
+            TreeUtils.ProcessTree(root, TrimHtml, null);
             
             return root;
         }
