@@ -177,7 +177,7 @@ namespace HtmlTree.HtmlAgilityPackBased
         {
             get
             {
-                return _children.Select(x => x).AsEnumerable();
+                return _children;
             }
         }
 
@@ -198,7 +198,7 @@ namespace HtmlTree.HtmlAgilityPackBased
         {
             get
             {
-                return _children.Select(x => x).AsEnumerable();
+                return _children;
             }
         }
 

@@ -14,7 +14,7 @@ namespace HtmlTree.Utils
         #region Обычный обход дерева
         private void PrepareForProcess(IHtmlNodeInfo root)
         {
-            var nodeQueue = new Queue<object>();
+            var nodeQueue = new Queue<IHtmlNodeInfo>();
             var node = root;
             do
             {
@@ -26,7 +26,7 @@ namespace HtmlTree.Utils
                 }
                 if (nodeQueue.Count>0)
                 {
-                    node = (IHtmlNodeInfo)nodeQueue.Dequeue();
+                    node = nodeQueue.Dequeue();
                 }
 
             }
@@ -144,7 +144,7 @@ namespace HtmlTree.Utils
         private IHtmlNodeInfo FindParentWithMinSentencesCount(IHtmlNodeInfo node, IHtmlNodeInfo root, decimal minPartOfMaxSentencesCount)
         {
             var currNode = node;
-            while (currNode!=root && ((decimal)currNode.CountOfSentences) < ((decimal)root.CountOfSentences) * minPartOfMaxSentencesCount)
+            while (currNode!=root && currNode.CountOfSentences < root.CountOfSentences * minPartOfMaxSentencesCount)
             {
                 currNode = currNode.Parent;
             }
