@@ -20,7 +20,7 @@ namespace HtmlCleaner
             return contentType.Substring("image/".Length, contentType.Length - "image/".Length);
         }
 
-        public void SaveImageFromWeb(string url, string imagePathWaExtension, int minFileSize)
+        public void SaveImageFromWeb(string url, string imagePathWithoutExtension, int minFileSize)
         {
             WebRequest request = GetWebRequestByUrl(url);
             request.Credentials = CredentialCache.DefaultCredentials;
@@ -44,7 +44,7 @@ namespace HtmlCleaner
                     }
 
                     //Реально записать все в файл
-                    using (FileStream fs = new FileStream(imagePathWaExtension + '.' + imageExtension, FileMode.Create))
+                    using (FileStream fs = new FileStream(imagePathWithoutExtension + '.' + imageExtension, FileMode.Create))
                     {
                         fs.Write(bytes, 0, bytes.Length);
                     }
